@@ -31,7 +31,7 @@ namespace InitializeScene
             loading?.CompleteStep();
 
             loading?.SetStatus(LocalizationManager.Text("Настраиваем арену...", "Setting up the arena..."));
-            PlayerSceneView.Configure(player, distance: 11f, cameraRotation: 90f);
+            PlayerSceneView.Configure(player, cameraRadius: 11f, horizontalAngle: 90f);
             objectives = ObjectiveTracker.Create();
             objectives.Set("Победить Проверяющего", "Defeat the Examiner");
             yield return null;

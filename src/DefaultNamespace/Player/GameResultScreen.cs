@@ -1,10 +1,6 @@
 using System;
 using DefaultNamespace.Localization;
-using TMPro;
 using UnityEngine;
-using UnityEngine.EventSystems;
-using UnityEngine.Events;
-using UnityEngine.InputSystem.UI;
 using UnityEngine.UI;
 
 namespace DefaultNamespace.Player
@@ -52,63 +48,13 @@ namespace DefaultNamespace.Player
 
         private void BuildUi(string title, string message)
         {
-            var canvas = GetComponent<Canvas>();
-            canvas.renderMode = RenderMode.ScreenSpaceOverlay;
             // Above the HUDs and banners, below the pause menu.
-            canvas.sortingOrder = 90;
-            var scaler = GetComponent<CanvasScaler>();
-            scaler.uiScaleMode = CanvasScaler.ScaleMode.ScaleWithScreenSize;
-            scaler.referenceResolution = new Vector2(1920f, 1080f);
-            // Buttons need an EventSystem; one dies with the screen when the scene has none.
-            if (EventSystem.current == null)
-            {
-                var eventSystem = new GameObject("Result EventSystem", typeof(EventSystem));
-                eventSystem.transform.SetParent(transform, false);
-                eventSystem.AddComponent<InputSystemUIInputModule>().AssignDefaultActions();
-            }
-            var blur = gameObject.AddComponent<UiPanelBlur>();
-            blur.Initialize(gameObject);
-            blur.Open();
+            var window = UiVisuals.BuildOverlay(gameObject, 90, new Vector2(760f, 460f));
 
-            var window = new GameObject("Result Window", typeof(RectTransform), typeof(Image)).GetComponent<RectTransform>();
-            window.SetParent(transform, false);
-            window.sizeDelta = new Vector2(760f, 460f);
-            window.GetComponent<Image>().color = new Color(0.06f, 0.10f, 0.15f, 0.95f);
-
-            AddText(window, "Title", 150f, 700f, 80f, 54f, title);
-            AddText(window, "Message", 50f, 700f, 110f, 32f, message).textWrappingMode = TextWrappingModes.Normal;
-            AddButton(window, "Continue", -80f, LocalizationManager.Text("Продолжить", "Continue"), Continue);
-            AddText(window, "Hint", -170f, 700f, 40f, 24f, LocalizationManager.Text("Enter — продолжить", "Enter — continue"));
-        }
-
-        private static TMP_Text AddText(Transform parent, string name, float y, float width, float height, float size, string caption)
-        {
-            var text = new GameObject(name, typeof(RectTransform), typeof(TextMeshProUGUI)).GetComponent<TextMeshProUGUI>();
-            var rect = (RectTransform)text.transform;
-            rect.SetParent(parent, false);
-            rect.anchoredPosition = new Vector2(0f, y);
-            rect.sizeDelta = new Vector2(width, height);
-            text.font = TMP_Settings.defaultFontAsset;
-            text.fontSize = size;
-            text.color = Color.white;
-            text.alignment = TextAlignmentOptions.Center;
-            text.text = caption;
-            text.raycastTarget = false;
-            return text;
-        }
-
-        private static void AddButton(Transform parent, string name, float y, string caption, UnityAction action)
-        {
-            var button = new GameObject(name, typeof(RectTransform), typeof(Image), typeof(Button)).GetComponent<Button>();
-            var rect = (RectTransform)button.transform;
-            rect.SetParent(parent, false);
-            rect.anchoredPosition = new Vector2(0f, y);
-            rect.sizeDelta = new Vector2(380f, 64f);
-            var image = button.GetComponent<Image>();
-            UiVisuals.StyleButton(image);
-            button.targetGraphic = image;
-            button.onClick.AddListener(action);
-            AddText(rect, "Label", 0f, 360f, 60f, 28f, caption).color = new Color(0.04f, 0.08f, 0.12f);
+            UiVisuals.OverlayText(window, "Title", 150f, 700f, 80f, 54f, title);
+            UiVisuals.OverlayText(window, "Message", 50f, 700f, 110f, 32f, message).textWrappingMode = TMPro.TextWrappingModes.Normal;
+            UiVisuals.OverlayButton(window, "Continue", -80f, LocalizationManager.Text("Продолжить", "Continue"), Continue);
+            UiVisuals.OverlayText(window, "Hint", -170f, 700f, 40f, 24f, LocalizationManager.Text("Enter — продолжить", "Enter — continue"));
         }
     }
 }

@@ -21,7 +21,8 @@ namespace DefaultNamespace.Enemies
         [SerializeField, Min(0f)] private float burgerDamage = 18f;
         [SerializeField, Min(1f)] private float stickyBurgerMultiplier = 1.5f;
         [SerializeField, Range(0.1f, 1f)] private float colaSlow = 0.5f;
-        [SerializeField, Min(0f)] private float colaDuration = 3f;
+        /// <summary>Outlasts the 3.65 s from the cola's impact to the next burger's, so that burger lands sticky.</summary>
+        [SerializeField, Min(0f)] private float colaDuration = 4f;
         [SerializeField, Min(0.1f)] private float slamRadius = 9f;
         [SerializeField, Min(0f)] private float slamDamage = 15f;
         [SerializeField, Min(0f)] private float slamKnockbackSpeed = 22f;

@@ -72,8 +72,10 @@ public static class Host
         text.AppendLine("cursor: " + Cursor.lockState + (Cursor.visible ? ", visible" : ", hidden"));
         foreach (string ui in UiProbe.Describe()) text.AppendLine(ui);
         foreach (string box in Engine.GuiTexts) text.AppendLine("box: " + box);
-        foreach (AudioSource source in UnityEngine.Object.FindObjectsByType<AudioSource>())
-            if (source.isPlaying && source.clip != null) text.AppendLine("playing: " + source.clip.name);
+        // A paused listener plays nothing aloud.
+        if (!AudioListener.pause)
+            foreach (AudioSource source in UnityEngine.Object.FindObjectsByType<AudioSource>())
+                foreach (string clip in source.PlayingClips) text.AppendLine("playing: " + clip);
         foreach (GameObject root in SceneManager.GetActiveScene().GetRootGameObjects())
             if (root.activeSelf) text.AppendLine("object: " + root.name + " " + Format(root.transform.position));
         return text.ToString();

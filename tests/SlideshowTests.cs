@@ -35,10 +35,11 @@ public class SlideshowTests : Play
         Assert.Contains("1/6", Screen);
         // 4.5 s of the slide and 0.7 s of fade.
         Assert.True(Until(() => Screen.Contains("2/6"), 1));
-        GamePauseMenu.Toggle();
+        Run("press escape");
+        Assert.True(Until(() => Screen.Contains("text: Paused"), .5f));
         Run("wait 10", "press space", "wait 1");
         Assert.Contains("2/6", Screen);
-        GamePauseMenu.Toggle();
+        Run("press escape");
         Run("wait 4.4");
         Assert.Contains("2/6", Screen);
         Assert.True(Until(() => Screen.Contains("3/6"), 1));

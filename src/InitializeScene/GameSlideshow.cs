@@ -185,6 +185,8 @@ namespace InitializeScene
             // until the canvas is built.
             if (hintText != null && lastEnglish != LocalizationManager.IsEnglish)
                 UpdateHint(currentSlide, slideCount);
+            // No seal is here to take Escape, so the slideshow opens and closes the pause menu itself.
+            if (!changingScene && Keyboard.current?.escapeKey.wasPressedThisFrame == true) GamePauseMenu.Toggle();
             if (changingScene || GamePauseMenu.IsPaused) return;
             // The OR latches a press until Start resets the flag.
             advanceRequested = advanceRequested ||

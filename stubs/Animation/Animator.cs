@@ -69,7 +69,5 @@ namespace UnityEngine
             floats.TryGetValue(id, out var current);
             floats[id] = dampTime > 0f ? Mathf.Lerp(current, value, deltaTime / dampTime) : value;
         }
-
-        public float GetFloat(int id) => floats != null && floats.TryGetValue(id, out var value) ? value : 0f;
     }
 }

@@ -22,7 +22,7 @@ namespace UnityEngine
         public RequireComponent(Type type, Type type2, Type type3) { Types = new[] { type, type2, type3 }; }
     }
 
-    public enum RuntimeInitializeLoadType { AfterSceneLoad, BeforeSceneLoad, SubsystemRegistration }
+    public enum RuntimeInitializeLoadType { BeforeSceneLoad, SubsystemRegistration }
 
     [AttributeUsage(AttributeTargets.Method)]
     public sealed class RuntimeInitializeOnLoadMethodAttribute : Attribute

@@ -24,8 +24,8 @@ namespace UnityEngine
         static bool buildingPrefab;
         static string pendingScene;
         static AsyncOperation pendingAsync;
-        internal static SceneData activeScene = new SceneData("", true);
-        internal static SceneData dontDestroyScene = new SceneData("DontDestroyOnLoad", true);
+        internal static SceneData activeScene = new SceneData("");
+        internal static SceneData dontDestroyScene = new SceneData("DontDestroyOnLoad");
 
         public static bool QuitRequested { get; internal set; }
         public static List<string> GuiTexts { get; } = new List<string>();
@@ -38,8 +38,8 @@ namespace UnityEngine
             foreach (var go in objects.Where(o => Object.Alive(o) && o.transform.parent == null).ToArray()) DestroyNow(go);
             objects.Clear(); coroutines.Clear(); pendingDestroy.Clear(); sceneBuilders.Clear(); held.Clear();
             holdDepth = 0; buildingPrefab = false; pendingScene = null; pendingAsync = null;
-            activeScene = new SceneData("", true);
-            dontDestroyScene = new SceneData("DontDestroyOnLoad", true);
+            activeScene = new SceneData("");
+            dontDestroyScene = new SceneData("DontDestroyOnLoad");
             Time.Reset();
             Cursor.lockState = CursorLockMode.None; Cursor.visible = true;
             AudioListener.pause = false;
@@ -130,7 +130,7 @@ namespace UnityEngine
                     pendingAsync = null;
                     LoadNow(operation.sceneName);
                     operation.progress = 1f;
-                    operation.loaded = true;
+                    operation.isDone = true;
                 }
             }
         }
@@ -163,7 +163,7 @@ namespace UnityEngine
         {
             foreach (var go in Roots(activeScene)) DestroyNow(go);
             activeScene.loaded = false;
-            activeScene = new SceneData(name, true);
+            activeScene = new SceneData(name);
             held = new List<GameObject>();
             holdDepth++;
             try { Guard(() => sceneBuilders[name]()); }
@@ -304,7 +304,7 @@ namespace UnityEngine
             else target.destroyed = true;
         }
 
-        internal static object Call(Behaviour target, string name, params object[] args)
+        internal static object Call(Behaviour target, string name)
         {
             var key = (target.GetType(), name);
             if (!methods.TryGetValue(key, out var method))
@@ -315,7 +315,7 @@ namespace UnityEngine
             }
             if (method == null) return null;
             object result = null;
-            Guard(() => result = method.Invoke(target, args.Length == 0 ? null : args));
+            Guard(() => result = method.Invoke(target, null));
             return result;
         }
 
@@ -359,11 +359,6 @@ namespace UnityEngine
             coroutines.Add(coroutine);
             Advance(coroutine);
             return coroutine;
-        }
-
-        internal static void StopCoroutines(MonoBehaviour owner)
-        {
-            foreach (var c in coroutines) if (c.owner == owner) c.done = true;
         }
 
         static void RunCoroutines()

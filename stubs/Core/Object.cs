@@ -3,12 +3,11 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using UnityEngine.SceneManagement;
 
 namespace UnityEngine
 {
-    public enum PrimitiveType { Sphere, Capsule, Cylinder, Cube, Plane, Quad }
+    public enum PrimitiveType { Sphere, Cube }
 
     public class Object
     {
@@ -49,7 +48,6 @@ namespace UnityEngine
         internal SceneData sceneData;
         string _tag = "Untagged";
 
-        public GameObject() : this("New Game Object") { }
         public GameObject(string name, params Type[] components)
         {
             this.name = name;
@@ -63,7 +61,6 @@ namespace UnityEngine
         public bool activeInHierarchy => activeSelf_ && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
         public string tag { get => _tag; set => _tag = value; }
         public Scene scene => new Scene(sceneData);
-        public bool CompareTag(string value) => _tag == value;
 
         public void SetActive(bool value)
         {
@@ -120,13 +117,10 @@ namespace UnityEngine
         internal override void SetName(string value) { if (go != null) go.name = value; else base.SetName(value); }
 
         public T GetComponent<T>() => go.GetComponent<T>();
-        public Component GetComponent(Type type) => go.GetComponent(type);
-        public T[] GetComponents<T>() => go.GetComponents<T>();
         public bool TryGetComponent<T>(out T component) => go.TryGetComponent(out component);
         public T GetComponentInChildren<T>(bool includeInactive = false) => go.GetComponentInChildren<T>(includeInactive);
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) => go.GetComponentsInChildren<T>(includeInactive);
         public T GetComponentInParent<T>() => go.GetComponentInParent<T>();
-        public bool CompareTag(string value) => go.CompareTag(value);
     }
 
     public class Behaviour : Component
@@ -152,8 +146,6 @@ namespace UnityEngine
     public class MonoBehaviour : Behaviour
     {
         public Coroutine StartCoroutine(IEnumerator routine) => Engine.StartCoroutine(this, routine);
-        public void StopCoroutine(Coroutine routine) { if (routine != null) routine.done = true; }
-        public void StopAllCoroutines() => Engine.StopCoroutines(this);
     }
 
     public class YieldInstruction { }
@@ -177,9 +169,8 @@ namespace UnityEngine
     public class AsyncOperation : YieldInstruction
     {
         internal string sceneName;
-        internal bool loaded;
         public bool allowSceneActivation { get; set; } = true;
         public float progress { get; internal set; }
-        public bool isDone => loaded;
+        public bool isDone { get; internal set; }
     }
 }

@@ -3,13 +3,13 @@ using System;
 
 namespace UnityEngine.SceneManagement
 {
-    public enum LoadSceneMode { Single, Additive }
+    public enum LoadSceneMode { Single }
 
     internal sealed class SceneData
     {
         public readonly string name;
-        public bool loaded;
-        public SceneData(string name, bool loaded) { this.name = name; this.loaded = loaded; }
+        public bool loaded = true;
+        public SceneData(string name) { this.name = name; }
     }
 
     public struct Scene
@@ -17,7 +17,6 @@ namespace UnityEngine.SceneManagement
         internal readonly SceneData data;
         internal Scene(SceneData data) { this.data = data; }
         public string name => data?.name;
-        public bool IsValid() => data != null;
         public GameObject[] GetRootGameObjects() => data == null ? new GameObject[0] : Engine.Roots(data);
         public static bool operator ==(Scene a, Scene b) => a.data == b.data;
         public static bool operator !=(Scene a, Scene b) => a.data != b.data;

@@ -30,12 +30,12 @@ namespace UnityEngine
 
     public static class Debug
     {
-        public static void Log(object message, Object context = null) => Engine.Log("log", message?.ToString());
+        public static void Log(object message) => Engine.Log("log", message?.ToString());
         public static void LogWarning(object message, Object context = null) => Engine.Log("warning", message?.ToString());
         public static void LogError(object message, Object context = null) => Engine.Log("error", message?.ToString());
     }
 
-    public enum SystemLanguage { English, Russian, Unknown }
+    public enum SystemLanguage { English, Russian }
 
     public static class Application
     {
@@ -57,7 +57,7 @@ namespace UnityEngine
         }
     }
 
-    public enum CursorLockMode { None, Locked, Confined }
+    public enum CursorLockMode { None, Locked }
 
     public static class Cursor
     {

@@ -15,7 +15,6 @@ namespace UnityEngine
         public Transform parent { get => parent_; set => SetParent(value); }
         public Transform root => parent_ == null ? this : parent_.root;
         public int childCount => children.Count;
-        public Transform GetChild(int index) => children[index];
 
         public Vector3 lossyScale => parent_ == null ? localScale : Vector3.Scale(parent_.lossyScale, localScale);
         public Vector3 position
@@ -30,8 +29,7 @@ namespace UnityEngine
         }
         public Vector3 forward => rotation * Vector3.forward;
         public Vector3 right => rotation * Vector3.right;
-        public Vector3 up => rotation * Vector3.up;
-        public Matrix4x4 localToWorldMatrix => Matrix4x4.TRS(position, rotation, lossyScale);
+        public Matrix4x4 localToWorldMatrix => new Matrix4x4();
 
         public Vector3 TransformPoint(Vector3 point) => position + rotation * Vector3.Scale(lossyScale, point);
         public Vector3 InverseTransformPoint(Vector3 point)
@@ -83,7 +81,6 @@ namespace UnityEngine
             return false;
         }
 
-        public int GetSiblingIndex() => parent_ == null ? 0 : parent_.children.IndexOf(this);
         public void SetSiblingIndex(int index)
         {
             if (parent_ == null) return;
@@ -91,7 +88,6 @@ namespace UnityEngine
             parent_.children.Insert(System.Math.Clamp(index, 0, parent_.children.Count), this);
         }
         public void SetAsFirstSibling() => SetSiblingIndex(0);
-        public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);
 
         public IEnumerator GetEnumerator() => new List<Transform>(children).GetEnumerator();
 

@@ -1,4 +1,4 @@
-// Stand-in for Unity (not the engine): EventSystem and BaseInputModule.
+// Stand-in for Unity (not the engine): EventSystem.
 namespace UnityEngine.EventSystems
 {
     /// <summary>The scene's UI event system; current is the one enabled last.</summary>
@@ -12,10 +12,5 @@ namespace UnityEngine.EventSystems
         {
             if (current == this) current = null;
         }
-    }
-
-    /// <summary>Base of the input modules that feed an EventSystem.</summary>
-    public abstract class BaseInputModule : Behaviour
-    {
     }
 }

@@ -15,20 +15,15 @@ namespace UnityEngine.InputSystem.Controls
     {
         public bool isPressed { get; private set; }
         public bool wasPressedThisFrame { get; private set; }
-        public bool wasReleasedThisFrame { get; private set; }
-
-        public float ReadValue() => isPressed ? 1f : 0f;
 
         internal void Set(bool down)
         {
-            if (down == isPressed) return;
+            if (down && !isPressed) wasPressedThisFrame = true;
             isPressed = down;
-            if (down) wasPressedThisFrame = true;
-            else wasReleasedThisFrame = true;
         }
 
-        internal override void NextFrame() => wasPressedThisFrame = wasReleasedThisFrame = false;
-        internal override object Value => ReadValue();
+        internal override void NextFrame() => wasPressedThisFrame = false;
+        internal override object Value => isPressed ? 1f : 0f;
     }
 
     public class KeyControl : ButtonControl
@@ -38,8 +33,6 @@ namespace UnityEngine.InputSystem.Controls
     public class Vector2Control : InputControl
     {
         private Vector2 _value;
-
-        public Vector2 ReadValue() => _value;
 
         /// <summary>Adds to this frame's value (mouse motion).</summary>
         internal void Add(float x, float y) => _value += new Vector2(x, y);

@@ -31,25 +31,19 @@ namespace UnityEngine.InputSystem
 
         public KeyControl eKey { get; }
         public KeyControl wKey { get; }
-        public KeyControl aKey { get; }
-        public KeyControl sKey { get; }
-        public KeyControl dKey { get; }
         public KeyControl spaceKey { get; }
         public KeyControl enterKey { get; }
         public KeyControl escapeKey { get; }
-        public KeyControl leftShiftKey { get; }
 
         private Keyboard()
         {
             eKey = Add<KeyControl>("e");
             wKey = Add<KeyControl>("w");
-            aKey = Add<KeyControl>("a");
-            sKey = Add<KeyControl>("s");
-            dKey = Add<KeyControl>("d");
             spaceKey = Add<KeyControl>("space");
             enterKey = Add<KeyControl>("enter");
             escapeKey = Add<KeyControl>("escape");
-            leftShiftKey = Add<KeyControl>("leftShift");
+            // Reached only through bindings and the host, by path.
+            foreach (var path in new[] { "a", "s", "d", "leftShift" }) Add<KeyControl>(path);
         }
 
         internal static void Reset() => _current = new Keyboard();

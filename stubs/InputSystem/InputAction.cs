@@ -1,46 +1,34 @@
-// Stand-in for Unity (not the engine): Input System actions, their bindings, phases and callbacks.
+// Stand-in for Unity (not the engine): Input System actions, their bindings and callbacks.
 using System;
 using System.Collections.Generic;
 using UnityEngine.InputSystem.Controls;
 
 namespace UnityEngine.InputSystem
 {
-    public enum InputActionPhase
-    {
-        Disabled,
-        Waiting,
-        Started,
-        Performed,
-        Canceled
-    }
-
     public sealed class InputAction
     {
         public struct CallbackContext
         {
-            private readonly object _value;
-
-            internal CallbackContext(InputAction action, InputActionPhase phase, object value)
+            internal CallbackContext(InputAction action, bool performed, object value)
             {
                 this.action = action;
-                this.phase = phase;
-                _value = value;
+                this.performed = performed;
+                this.value = value;
             }
 
             public InputAction action { get; }
-            public InputActionPhase phase { get; }
-            public bool started => phase == InputActionPhase.Started;
-            public bool performed => phase == InputActionPhase.Performed;
-            public bool canceled => phase == InputActionPhase.Canceled;
-            internal object value => _value;
+            public bool performed { get; }
+            internal object value { get; }
 
-            public TValue ReadValue<TValue>() where TValue : struct => _value is TValue v ? v : default;
+            public TValue ReadValue<TValue>() where TValue : struct => value is TValue v ? v : default;
         }
 
         private readonly bool _isButton;
         // The value at rest: a Vector2 for Vector2 actions, else a float.
         private readonly object _zero;
         private object _value;
+        // Whether performed fired since the last cancel.
+        private bool _performed;
         internal readonly List<Binding> bindings = new List<Binding>();
 
         internal InputAction(string name, bool isButton, string expectedControlType)
@@ -53,7 +41,6 @@ namespace UnityEngine.InputSystem
 
         public string name { get; }
         public bool enabled { get; private set; }
-        public InputActionPhase phase { get; private set; } = InputActionPhase.Disabled;
 
         public event Action<CallbackContext> started;
         public event Action<CallbackContext> performed;
@@ -65,7 +52,7 @@ namespace UnityEngine.InputSystem
         {
             if (enabled) return;
             enabled = true;
-            phase = InputActionPhase.Waiting;
+            _performed = false;
             // A button already held does not count as a press; a held Value input (WASD) reports
             // on the next frame, as Unity's initial state check does.
             _value = _isButton ? Read() : _zero;
@@ -76,12 +63,11 @@ namespace UnityEngine.InputSystem
         {
             if (!enabled) return;
             enabled = false;
-            phase = InputActionPhase.Disabled;
             _value = _zero;
             InputSystem.enabledActions.Remove(this);
         }
 
-        /// <summary>Reads the bindings and fires the phase changes (once a frame).</summary>
+        /// <summary>Reads the bindings and fires performed or canceled (once a frame).</summary>
         internal void Update()
         {
             var previous = _value;
@@ -89,32 +75,19 @@ namespace UnityEngine.InputSystem
             bool was = IsActuated(previous), now = IsActuated(_value);
             if (_isButton)
             {
-                if (now && !was) StartAndPerform();
-                else if (!now && was && phase == InputActionPhase.Performed) Cancel();
-                return;
+                if (now && !was) Fire(true);
+                else if (!now && was && _performed) Fire(false);
             }
-            if (Equals(previous, _value)) return;
-            if (!now) Cancel();
-            else if (!was) StartAndPerform();
-            else Fire(performed, InputActionPhase.Performed);
+            else if (!Equals(previous, _value)) Fire(now);
         }
 
-        private void StartAndPerform()
+        private void Fire(bool perform)
         {
-            Fire(started, InputActionPhase.Started);
-            if (enabled) Fire(performed, InputActionPhase.Performed);
-        }
-
-        private void Cancel()
-        {
-            Fire(canceled, InputActionPhase.Canceled);
-            if (enabled) phase = InputActionPhase.Waiting;
-        }
-
-        private void Fire(Action<CallbackContext> handlers, InputActionPhase newPhase)
-        {
-            phase = newPhase;
-            handlers?.Invoke(new CallbackContext(this, newPhase, _value));
+            var context = new CallbackContext(this, perform, _value);
+            // Leaving rest starts the action before it performs, as Unity's phases go.
+            if (perform && !_performed) started?.Invoke(context);
+            _performed = perform;
+            (perform ? performed : canceled)?.Invoke(context);
         }
 
         // The strongest binding of the action's value type wins, as Unity resolves conflicts.

@@ -1,43 +1,14 @@
-// Stand-in for Unity (not the engine): Input System action maps, the actions asset (.inputactions JSON) and references.
+// Stand-in for Unity (not the engine): the Input System's actions asset (.inputactions JSON, maps and actions) and references.
 using System;
 using System.Collections.Generic;
 using System.Text.Json;
 
 namespace UnityEngine.InputSystem
 {
-    public sealed class InputActionMap
-    {
-        private readonly List<InputAction> _actions = new List<InputAction>();
-
-        internal InputActionMap(string name) => this.name = name;
-
-        public string name { get; }
-        public IReadOnlyList<InputAction> actions => _actions;
-
-        internal void Add(InputAction action) => _actions.Add(action);
-
-        public InputAction FindAction(string actionName, bool throwIfNotFound = false)
-        {
-            foreach (var action in _actions)
-                if (string.Equals(action.name, actionName, StringComparison.OrdinalIgnoreCase)) return action;
-            if (throwIfNotFound) throw new ArgumentException($"No action '{actionName}' in map '{name}'", nameof(actionName));
-            return null;
-        }
-
-        public void Enable()
-        {
-            foreach (var action in _actions) action.Enable();
-        }
-
-        public void Disable()
-        {
-            foreach (var action in _actions) action.Disable();
-        }
-    }
-
     public class InputActionAsset : ScriptableObject
     {
-        [NonSerialized] internal readonly List<InputActionMap> maps = new List<InputActionMap>();
+        // Every action with the name of its map.
+        [NonSerialized] internal readonly List<(string map, InputAction action)> actions = new List<(string, InputAction)>();
         // The JSON it was read from, so PlayerInput can have its own copy.
         [NonSerialized] private string _json;
 
@@ -47,25 +18,23 @@ namespace UnityEngine.InputSystem
             int slash = actionNameOrId.IndexOf('/');
             string mapName = slash < 0 ? null : actionNameOrId.Substring(0, slash);
             string actionName = actionNameOrId.Substring(slash + 1);
-            foreach (var map in maps)
-            {
-                if (mapName != null && !string.Equals(map.name, mapName, StringComparison.OrdinalIgnoreCase)) continue;
-                var action = map.FindAction(actionName);
-                if (action != null) return action;
-            }
+            foreach (var (map, action) in actions)
+                if ((mapName == null || Same(map, mapName)) && Same(action.name, actionName)) return action;
             if (throwIfNotFound) throw new ArgumentException($"No action '{actionNameOrId}' in asset '{name}'", nameof(actionNameOrId));
             return null;
         }
 
         public void Enable()
         {
-            foreach (var map in maps) map.Enable();
+            foreach (var (_, action) in actions) action.Enable();
         }
 
         public void Disable()
         {
-            foreach (var map in maps) map.Disable();
+            foreach (var (_, action) in actions) action.Disable();
         }
+
+        private static bool Same(string a, string b) => string.Equals(a, b, StringComparison.OrdinalIgnoreCase);
 
         internal InputActionAsset Clone() => FromJson(_json);
 
@@ -77,7 +46,7 @@ namespace UnityEngine.InputSystem
             var asset = new InputActionAsset { name = Text(root, "name"), _json = json };
             foreach (var mapJson in Items(root, "maps"))
             {
-                var map = new InputActionMap(Text(mapJson, "name"));
+                var map = new List<InputAction>();
                 foreach (var actionJson in Items(mapJson, "actions"))
                     map.Add(new InputAction(Text(actionJson, "name"), Text(actionJson, "type") == "Button",
                         Text(actionJson, "expectedControlType")));
@@ -91,9 +60,9 @@ namespace UnityEngine.InputSystem
                     }
                     var binding = new Binding(Text(bindingJson, "path"), Flag(bindingJson, "isComposite"));
                     composite = Flag(bindingJson, "isComposite") ? binding : null;
-                    map.FindAction(Text(bindingJson, "action"))?.bindings.Add(binding);
+                    map.Find(action => Same(action.name, Text(bindingJson, "action")))?.bindings.Add(binding);
                 }
-                asset.maps.Add(map);
+                foreach (var action in map) asset.actions.Add((Text(mapJson, "name"), action));
             }
             return asset;
         }

@@ -69,9 +69,6 @@ namespace UnityEngine.InputSystem
         /// <summary>Mouse motion for one frame.</summary>
         public static void Look(float dx, float dy) => InputSystem.Enqueue(null, false, dx, dy);
 
-        /// <summary>Fresh devices, nothing queued, no action enabled.</summary>
-        public static void Reset() => InputSystem.Reset();
-
         private static string Check(string key) =>
             InputSystem.Button(key) != null ? key : throw new ArgumentException($"Unknown key '{key}'", nameof(key));
     }

@@ -57,24 +57,22 @@ namespace UnityEngine.InputSystem
             if (asset == null || _active != null) return;
             _active = asset;
             _send ??= Send;
-            foreach (var map in asset.maps)
-                foreach (var action in map.actions)
-                {
-                    action.performed += _send;
-                    action.canceled += _send;
-                }
+            foreach (var (_, action) in asset.actions)
+            {
+                action.performed += _send;
+                action.canceled += _send;
+            }
             asset.Enable();
         }
 
         private void OnDisable()
         {
             if (_active == null) return;
-            foreach (var map in _active.maps)
-                foreach (var action in map.actions)
-                {
-                    action.performed -= _send;
-                    action.canceled -= _send;
-                }
+            foreach (var (_, action) in _active.actions)
+            {
+                action.performed -= _send;
+                action.canceled -= _send;
+            }
             _active.Disable();
             _active = null;
         }

@@ -22,13 +22,11 @@ namespace UnityEngine
         public static Quaternion Euler(float x, float y, float z) =>
             AngleAxis(y, Vector3.up) * AngleAxis(x, Vector3.right) * AngleAxis(z, Vector3.forward);
 
-        public static Quaternion LookRotation(Vector3 forward) => LookRotation(forward, Vector3.up);
-
-        public static Quaternion LookRotation(Vector3 forward, Vector3 upwards)
+        public static Quaternion LookRotation(Vector3 forward)
         {
             var f = forward.normalized;
             if (f.sqrMagnitude < 1e-10f) return identity;
-            var r = Vector3.Cross(upwards, f);
+            var r = Vector3.Cross(Vector3.up, f);
             if (r.sqrMagnitude < 1e-10f) r = Vector3.right - f * f.x; // forward parallel to up
             r = r.normalized;
             var u = Vector3.Cross(f, r);
@@ -95,25 +93,6 @@ namespace UnityEngine
         {
             float m = MathF.Sqrt(Dot(q, q));
             return m < 1e-10f ? identity : new Quaternion(q.x / m, q.y / m, q.z / m, q.w / m);
-        }
-
-        // Degrees in 0..360, in Unity's z-x-y order.
-        public Vector3 eulerAngles
-        {
-            get
-            {
-                var r = this * Vector3.right; var u = this * Vector3.up; var f = this * Vector3.forward;
-                float pitch = MathF.Asin(Mathf.Clamp(-f.y, -1f, 1f)), yaw, roll;
-                if (MathF.Abs(f.y) < 0.9999f) { yaw = MathF.Atan2(f.x, f.z); roll = MathF.Atan2(r.y, u.y); }
-                else { yaw = MathF.Atan2(-r.z, r.x); roll = 0f; }
-                return new Vector3(Wrap(pitch), Wrap(yaw), Wrap(roll));
-            }
-        }
-
-        static float Wrap(float radians)
-        {
-            float d = radians * Mathf.Rad2Deg % 360f + 0f; // + 0 turns -0 into 0
-            return d < 0f ? d + 360f : d;
         }
 
         public static Quaternion operator *(Quaternion a, Quaternion b) => new Quaternion(

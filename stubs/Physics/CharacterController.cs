@@ -3,8 +3,6 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum CollisionFlags { None = 0, Sides = 1, Above = 2, Below = 4 }
-
     public class CharacterController : Collider
     {
         public float height { get; set; } = 2f;
@@ -41,14 +39,14 @@ namespace UnityEngine
         }
 
         // Moves in short steps; after each, pushes the capsule out of every solid collider it overlaps.
-        public CollisionFlags Move(Vector3 motion)
+        public void Move(Vector3 motion)
         {
-            if (!enabled || !gameObject.activeInHierarchy) return CollisionFlags.None;
+            if (!enabled || !gameObject.activeInHierarchy) return;
             var solids = Engine.FindAll<Collider>().FindAll(c => c.enabled && !c.isTrigger && !c.transform.IsChildOf(transform));
             float r = WorldRadius;
             int steps = System.Math.Clamp((int)System.MathF.Ceiling(motion.magnitude / System.MathF.Max(0.05f, r * 0.5f)), 1, 100);
             var position = transform.position;
-            var flags = CollisionFlags.None;
+            bool grounded = false;
             var hits = new List<ControllerColliderHit>();
             for (int step = 0; step < steps; step++)
             {
@@ -63,30 +61,24 @@ namespace UnityEngine
                         var normal = solid.Normal(nearest);
                         position += normal * (r - distance);
                         pushed = true;
-                        flags |= normal.y > 0.5f ? CollisionFlags.Below : normal.y < -0.5f ? CollisionFlags.Above : CollisionFlags.Sides;
+                        grounded |= normal.y > 0.5f;
                         hits.RemoveAll(h => h.collider == solid);
-                        hits.Add(new ControllerColliderHit(solid, nearest - normal * distance, normal));
+                        hits.Add(new ControllerColliderHit(solid, normal));
                     }
                     if (!pushed) break;
                 }
             }
             transform.position = position;
-            isGrounded = (flags & CollisionFlags.Below) != 0;
+            isGrounded = grounded;
             foreach (var hit in hits) Engine.Send(gameObject, "OnControllerColliderHit", hit);
-            return flags;
         }
     }
 
     public class ControllerColliderHit
     {
-        internal ControllerColliderHit(Collider collider, Vector3 point, Vector3 normal)
-        {
-            this.collider = collider; this.point = point; this.normal = normal;
-        }
+        internal ControllerColliderHit(Collider collider, Vector3 normal) { this.collider = collider; this.normal = normal; }
 
         public Collider collider { get; }
-        public GameObject gameObject => collider.gameObject;
-        public Vector3 point { get; }
         public Vector3 normal { get; }
     }
 }

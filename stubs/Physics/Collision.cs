@@ -3,15 +3,13 @@ namespace UnityEngine
 {
     public class Collision
     {
-        internal ContactPoint[] contacts = new ContactPoint[0];
-
-        public Collider collider { get; internal set; }
-        public int contactCount => contacts.Length;
-        public ContactPoint GetContact(int index) => contacts[index];
+        public Collider collider { get; }
+        public int contactCount => 0;
+        public ContactPoint GetContact(int index) => throw new System.IndexOutOfRangeException();
     }
 
     public struct ContactPoint
     {
-        public Vector3 normal { get; internal set; }
+        public Vector3 normal { get; }
     }
 }

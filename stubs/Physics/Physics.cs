@@ -3,7 +3,7 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum QueryTriggerInteraction { UseGlobal, Ignore, Collide }
+    public enum QueryTriggerInteraction { Ignore, Collide }
 
     public static class Physics
     {
@@ -49,7 +49,7 @@ namespace UnityEngine
                     float d = collider.Distance(point);
                     if (d < 1e-4f)
                     {
-                        hits.Add(new RaycastHit { collider = collider, point = point, normal = collider.Normal(point), distance = t });
+                        hits.Add(new RaycastHit { collider = collider, point = point, distance = t });
                         break;
                     }
                     t += d;
@@ -124,7 +124,6 @@ namespace UnityEngine
         public Collider collider { get; internal set; }
         public Transform transform => collider != null ? collider.transform : null;
         public Vector3 point { get; internal set; }
-        public Vector3 normal { get; internal set; }
         public float distance { get; internal set; }
     }
 }

@@ -1,13 +1,13 @@
 // Stand-in for Unity (not the engine): Camera and the render enums, data only (nothing is drawn).
 namespace UnityEngine
 {
-    public enum CameraClearFlags { Skybox = 1, SolidColor = 2, Depth = 3, Nothing = 4 }
+    public enum CameraClearFlags { Skybox, SolidColor }
 
-    public enum RenderMode { ScreenSpaceOverlay, ScreenSpaceCamera, WorldSpace }
+    public enum RenderMode { ScreenSpaceOverlay, WorldSpace }
 
     public class Camera : Behaviour
     {
-        public CameraClearFlags clearFlags = CameraClearFlags.Skybox;
+        public CameraClearFlags clearFlags;
         public Color backgroundColor;
 
         // The first enabled camera on an active object tagged MainCamera.

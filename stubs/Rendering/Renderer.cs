@@ -1,6 +1,4 @@
 // Stand-in for Unity (not the engine): Shader, Material, MaterialPropertyBlock and the renderers, data only.
-using System.Collections.Generic;
-
 namespace UnityEngine
 {
     public class Shader : Object
@@ -11,30 +9,26 @@ namespace UnityEngine
 
     public class Material : Object
     {
-        public Shader shader;
-
-        public Material(Shader shader) { this.shader = shader; }
+        public Material(Shader shader) { }
     }
 
+    // Nothing is drawn, so the colours are not kept.
     public class MaterialPropertyBlock
     {
-        readonly Dictionary<string, Color> colors = new Dictionary<string, Color>();
-
-        public void SetColor(string name, Color value) => colors[name] = value;
+        public void SetColor(string name, Color value) { }
     }
 
     public class Renderer : Component
     {
         public bool enabled = true;
         public Material sharedMaterial;
-        [System.NonSerialized] MaterialPropertyBlock propertyBlock;
 
         public Material material { get => sharedMaterial; set => sharedMaterial = value; }
 
         // A unit shape around the object's position, scaled by the object's scale.
         public Bounds bounds => new Bounds(transform.position, transform.lossyScale);
 
-        public void SetPropertyBlock(MaterialPropertyBlock properties) => propertyBlock = properties;
+        public void SetPropertyBlock(MaterialPropertyBlock properties) { }
     }
 
     public class MeshRenderer : Renderer { }
@@ -46,14 +40,9 @@ namespace UnityEngine
         public float widthMultiplier = 1f;
         public Color startColor = Color.white;
         public Color endColor = Color.white;
-        Vector3[] positions = new Vector3[2];
+        public int positionCount { get; set; } = 2;
 
-        public int positionCount
-        {
-            get => positions.Length;
-            set => System.Array.Resize(ref positions, value);
-        }
-
-        public void SetPosition(int index, Vector3 position) => positions[index] = position;
+        // Nothing is drawn, so the points are not kept.
+        public void SetPosition(int index, Vector3 position) { }
     }
 }

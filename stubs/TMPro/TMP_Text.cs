@@ -5,7 +5,7 @@ using UnityEngine.UI;
 namespace TMPro
 {
     /// <summary>A text graphic; the text and its settings are kept as state, nothing is drawn.</summary>
-    public abstract class TMP_Text : MaskableGraphic
+    public abstract class TMP_Text : Graphic
     {
         public string text { get; set; } = "";
         public TMP_FontAsset font { get; set; }

@@ -1,4 +1,4 @@
-// Stand-in for Unity (not the engine): Graphic, MaskableGraphic, Image and RawImage.
+// Stand-in for Unity (not the engine): Graphic, Image and RawImage.
 namespace UnityEngine.UI
 {
     /// <summary>A UI element that would be drawn: its colour and whether it catches clicks.</summary>
@@ -10,20 +10,16 @@ namespace UnityEngine.UI
         public RectTransform rectTransform => transform as RectTransform;
     }
 
-    public abstract class MaskableGraphic : Graphic
+    public class Image : Graphic
     {
-    }
-
-    public class Image : MaskableGraphic
-    {
-        public enum Type { Simple, Sliced, Tiled, Filled }
+        public enum Type { Simple }
 
         public Sprite sprite { get; set; }
         public Type type { get; set; }
         public bool preserveAspect { get; set; }
     }
 
-    public class RawImage : MaskableGraphic
+    public class RawImage : Graphic
     {
         public Texture texture { get; set; }
     }

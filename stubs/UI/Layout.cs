@@ -3,13 +3,13 @@ namespace UnityEngine.UI
 {
     public class ScrollRect : Behaviour
     {
-        public enum MovementType { Unrestricted, Elastic, Clamped }
+        public enum MovementType { Elastic, Clamped }
 
         public RectTransform viewport { get; set; }
         public RectTransform content { get; set; }
         public bool horizontal { get; set; } = true;
         public bool vertical { get; set; } = true;
-        public MovementType movementType { get; set; } = MovementType.Elastic;
+        public MovementType movementType { get; set; }
         public float scrollSensitivity { get; set; } = 1f;
     }
 

@@ -124,11 +124,8 @@ namespace UnityEngine.UI
             if (image != null && image.enabled && go.name == "Fill" && t.parent != null && image.rectTransform != null)
                 lines.Add($"bar: {t.parent.gameObject.name} {Number(image.rectTransform.anchorMax.x)}");
 
-            for (int i = 0; i < t.childCount; i++)
-            {
-                Transform child = t.GetChild(i);
+            foreach (Transform child in t)
                 if (child.gameObject.activeInHierarchy) Describe(child, lines);
-            }
         }
 
         private static string Number(float value)

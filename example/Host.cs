@@ -85,5 +85,5 @@ public static class Host
         => float.TryParse(text, NumberStyles.Float, CultureInfo.InvariantCulture, out float value) ? value : 0f;
 
     static string Format(Vector3 v)
-        => string.Format(CultureInfo.InvariantCulture, "({0:0.0}, {1:0.0}, {2:0.0})", v.x, v.y, v.z);
+        => string.Format(CultureInfo.InvariantCulture, "({0:0.0}, {1:0.0}, {2:0.0})", Math.Round(v.x, 1) + 0d, Math.Round(v.y, 1) + 0d, Math.Round(v.z, 1) + 0d);
 }

@@ -39,15 +39,16 @@ public static class Host
         return !_quit;
     }
 
+    // A press or click is down one frame and up the next before the next command runs.
     static void Execute(string[] parts, string arg, string rest)
     {
         switch (parts[0])
         {
             case "wait": Engine.Wait(Number(arg)); break;
-            case "press": InputSystemProbe.Press(arg); Engine.Step(); break;
+            case "press": InputSystemProbe.Press(arg); Engine.Step(2); break;
             case "hold": InputSystemProbe.Hold(arg); break;
             case "release": InputSystemProbe.Release(arg); break;
-            case "click": InputSystemProbe.Click(); Engine.Step(); break;
+            case "click": InputSystemProbe.Click(); Engine.Step(2); break;
             case "look": InputSystemProbe.Look(Number(arg), Number(parts.Length > 2 ? parts[2] : "0")); Engine.Step(); break;
             case "button":
                 if (UiProbe.Click(rest)) Engine.Step();

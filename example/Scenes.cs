@@ -174,6 +174,16 @@ public static class Scenes
 
         var rig = Make("CinemachineCamera", new Vector3(0f, 2f, 5f), null,
             typeof(CinemachineCamera), typeof(CinemachineOrbitalFollow), typeof(CinemachineHardLookAt));
+        // Mouse look: Look Orbit X and Y read Player/Look, the action the mini seal's PlayerInput reads.
+        var axes = rig.AddComponent<CinemachineInputAxisController>();
+        axes.SynchronizeControllers();
+        var look = InputActionReference.Create(Actions().FindAction("Player/Look"));
+        foreach (var controller in axes.Controllers)
+        {
+            controller.Input.InputAction = look;
+            controller.Input.Gain = 0.4f;
+            controller.Input.CancelDeltaTime = true;
+        }
 
         var level = Make("Level1Initializes", Vector3.zero, null, typeof(Level1Initializes)).GetComponent<Level1Initializes>();
         Engine.SetField(level, "miniSealPrefab", _mini);

@@ -87,6 +87,18 @@ public class MovementTests : Play
     }
 
     [Fact]
+    public void Level1sCameraFollowsTheMouseAndWTheCamera()
+    {
+        OpenChapter("Level1");
+        var seal = Find<PlayerController>();
+        Run("look 225 0", "wait 0.5");
+        Assert.Contains("object: Main Camera (5.5, 1.4, 0.0)", Screen);
+        Run("hold w", "wait 1", "release w");
+        Assert.InRange(seal.transform.position.x, -5.2f, -4.8f);
+        Assert.InRange(seal.transform.position.z, -0.2f, 0.2f);
+    }
+
+    [Fact]
     public void PlayerSceneViewBuildsTheCameraRigAndTheHud()
     {
         OpenChapter("Level2");

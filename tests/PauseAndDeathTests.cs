@@ -64,6 +64,11 @@ public class PauseAndDeathTests : Play
         Run("hold w", "wait 0.5", "release w");
         Assert.True(seal.transform.position.z < -2f);
 
+        // Two presses in a row are both seen.
+        Run("press escape", "press escape");
+        Assert.DoesNotContain("Paused", Screen);
+        Assert.Equal(CursorLockMode.Locked, Cursor.lockState);
+
         // So does its Continue button.
         Run("press escape", "button Continue");
         Assert.DoesNotContain("Paused", Screen);

@@ -93,6 +93,8 @@ namespace Unity.Cinemachine
             {
                 var action = controller.Input?.InputAction?.action;
                 if (action == null) continue;
+                // An action that no PlayerInput enabled is enabled here, and read from the next frame.
+                if (AutoEnableInputs && !action.enabled) action.Enable();
                 var look = action.ReadValue<Vector2>();
                 float scale = controller.Input.Gain * (controller.Input.CancelDeltaTime ? 1f : Time.deltaTime);
                 if (controller.Name == "Look Orbit X")

@@ -45,6 +45,19 @@ public class LoadingTests : Play
     }
 
     [Fact]
+    public void EscapeDoesNotPauseOverTheLoadingScreen()
+    {
+        Run("button LoadButton", "button Level2", "wait 0.05");
+        Assert.Contains("canvas: LoadingScreen", Screen);
+        Run("press escape", "wait 0.5");
+        Assert.DoesNotContain("canvas: Pause Menu", Screen);
+        Run("wait 2");
+        Assert.DoesNotContain("canvas: LoadingScreen", Screen);
+        Run("press escape");
+        Assert.Contains("canvas: Pause Menu", Screen);
+    }
+
+    [Fact]
     public void AMissingSceneLoadDataIsLoggedAndNothingLoads()
     {
         SceneLoader.LoadScene(null);

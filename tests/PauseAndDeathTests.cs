@@ -26,7 +26,12 @@ public class PauseAndDeathTests : Play
         Assert.True(seal.transform.position.magnitude < 0.1f);
         Assert.Equal(0, Swings);
 
-        Run("press enter", "wait 1");
+        // Enter does not continue behind the pause menu.
+        Run("press escape", "press enter", "wait 1");
+        Assert.Contains("The seal has fallen", Screen);
+        Assert.Contains("canvas: Pause Menu", Screen);
+
+        Run("press escape", "press enter", "wait 1");
         Assert.Equal("Level1", SceneName);
         screen = Screen;
         Assert.DoesNotContain("The seal has fallen", screen);

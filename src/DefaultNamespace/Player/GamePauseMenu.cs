@@ -24,8 +24,9 @@ namespace DefaultNamespace.Player
         public static void Toggle()
         {
             if (instance != null) instance.Close();
-            // Escape also closes the shrimp's dossier; the same press must not pause over it.
-            else if (!DefaultNamespace.Dialogue.ShrimpDialogueScreen.IsOpen)
+            // Escape also closes the shrimp's dossier; the same press must not pause over it. Nor
+            // does it pause over a loading screen, so a load always runs to its end.
+            else if (!DefaultNamespace.Dialogue.ShrimpDialogueScreen.IsOpen && LoadingScreen.Instance == null)
                 new GameObject("Pause Menu", typeof(RectTransform), typeof(Canvas), typeof(CanvasScaler),
                     typeof(GraphicRaycaster), typeof(GamePauseMenu));
         }

@@ -25,7 +25,8 @@ namespace DefaultNamespace.Player
 
         public static void Continue()
         {
-            if (instance == null) return;
+            // Nothing goes on behind the pause menu.
+            if (instance == null || GamePauseMenu.IsPaused) return;
             // The screen is forgotten before the action runs, so a second press does nothing.
             Action next = instance.onContinue;
             Destroy(instance.gameObject);

@@ -177,7 +177,7 @@ public static class Scenes
         // Mouse look: Look Orbit X and Y read Player/Look, the action the mini seal's PlayerInput reads.
         var axes = rig.AddComponent<CinemachineInputAxisController>();
         axes.SynchronizeControllers();
-        var look = InputActionReference.Create(Actions().FindAction("Player/Look"));
+        var look = InputActionReference.Create(_mini.GetComponent<PlayerInput>().actions.FindAction("Player/Look"));
         foreach (var controller in axes.Controllers)
         {
             controller.Input.InputAction = look;

@@ -166,13 +166,16 @@ namespace DefaultNamespace.Audio
             // 2205 samples at 22050 Hz is a 0.1 s mono tone.
             var clip = AudioClip.Create("Dialogue Signal", 2205, 1, sampleRate, false);
             var data = new float[2205];
+            var phase = 0f;
             for (var i = 0; i < 2205; i++)
             {
                 var t = i / 2205f;
                 // Pitch slides from 420 Hz down to 260 Hz while amplitude fades linearly to zero,
                 // peaking at 0.15.
                 var frequency = Mathf.Lerp(420f, 260f, t);
-                data[i] = Mathf.Sin(i * frequency * 2f * Mathf.PI / sampleRate) * (1f - t) * .15f;
+                // The phase advances by each sample's own frequency, so the heard pitch follows it.
+                phase += frequency * 2f * Mathf.PI / sampleRate;
+                data[i] = Mathf.Sin(phase) * (1f - t) * .15f;
             }
 
             clip.SetData(data, 0);

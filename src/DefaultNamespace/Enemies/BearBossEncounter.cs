@@ -62,7 +62,8 @@ namespace DefaultNamespace.Enemies
 
         private void Start()
         {
-            FindPlayer();
+            // A target handed in by Initialize or SetPlayer is kept.
+            if (player == null) FindPlayer();
             // This sets the bar to the starting health while the HUD is still hidden.
             UpdateHealth(bear.CurrentHealth, bear.MaxHealth);
         }

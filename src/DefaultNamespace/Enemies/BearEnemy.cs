@@ -159,7 +159,8 @@ namespace DefaultNamespace.Enemies
 
         void Start()
         {
-            FindPlayer();
+            // A target handed in by SetTarget is kept.
+            if (player == null) FindPlayer();
             // Bears spawned slightly off the mesh are snapped to the nearest NavMesh point within
             // 5 units; otherwise every MoveTo call does nothing.
             if (!agent.isOnNavMesh && NavMesh.SamplePosition(transform.position, out var hit, 5f, agent.areaMask))

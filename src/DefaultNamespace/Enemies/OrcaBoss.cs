@@ -92,6 +92,8 @@ namespace DefaultNamespace.Enemies
 
         private void Update()
         {
+            // A dead seal or a result screen ends the attack's warning ring; a pause keeps it.
+            if ((playerHealth != null && !playerHealth.IsAlive) || GameResultScreen.IsVisible) warningCircle.enabled = false;
             if (!IsAlive || player == null || playerHealth == null || !playerHealth.IsAlive ||
                 GamePauseMenu.IsPaused || GameResultScreen.IsVisible)
                 return;

@@ -76,11 +76,11 @@ namespace DefaultNamespace.Player
 
         public void ApplyKnockback(Vector3 direction, float speed, float duration)
         {
+            // Flattened so knockback never adds vertical speed; gravity alone owns the y axis.
+            direction.y = 0f;
             // Dashing ignores knockback, and near-zero directions are dropped because normalizing
             // them gives no usable direction.
             if (_isDashing || direction.sqrMagnitude < 0.01f) return;
-            // Flattened so knockback never adds vertical speed; gravity alone owns the y axis.
-            direction.y = 0f;
             _knockbackVelocity = direction.normalized * speed;
             _knockbackUntil = Time.time + duration;
         }

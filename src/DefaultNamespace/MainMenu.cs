@@ -5,7 +5,6 @@ using DefaultNamespace.Audio;
 using InitializeScene;
 using TMPro;
 using UnityEngine;
-using UnityEngine.Events;
 using UnityEngine.UI;
 
 namespace DefaultNamespace
@@ -122,7 +121,7 @@ namespace DefaultNamespace
         {
             // "Scene3" is opened through the slideshow shown before the examiner rather than
             // loaded directly.
-            if (chapter != null && chapter.Scenename == "Scene3")
+            if (chapter != null && chapter.SceneName == "Scene3")
             {
                 GameSlideshow.PlayBeforeExaminer(chapter);
                 return;
@@ -146,7 +145,7 @@ namespace DefaultNamespace
 
             foreach (SceneLoadData chapter in chapters)
             {
-                if (chapter != null && chapter.Scenename == sceneName)
+                if (chapter != null && chapter.SceneName == sceneName)
                     return chapter;
             }
 
@@ -315,7 +314,7 @@ namespace DefaultNamespace
                 // Null entries are skipped but keep their index, leaving an empty row.
                 if (chapter == null) continue;
                 // Each iteration captures its own chapter, so every button loads its own row.
-                MakeButton(list, chapter.Scenename, ChapterTitle(chapter), 0, i * 78, 630, 64, () => LoadChapter(chapter));
+                MakeButton(list, chapter.SceneName, ChapterTitle(chapter), 0, i * 78, 630, 64, () => LoadChapter(chapter));
             }
         }
 

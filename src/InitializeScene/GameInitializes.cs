@@ -28,12 +28,12 @@ namespace InitializeScene
 
             loadingScreen?.SetStatus(
                 LocalizationManager.Text("Загружаем врагов...", "Loading enemies..."));
-            yield return StartCoroutine(PrepairEnemies());
+            yield return StartCoroutine(PrepareEnemies());
             loadingScreen?.CompleteStep();
 
             loadingScreen?.SetStatus(
                 LocalizationManager.Text("Загружаем интерфейс...", "Loading interface..."));
-            yield return StartCoroutine(PrepairUI());
+            yield return StartCoroutine(PrepareUI());
             loadingScreen?.CompleteStep();
 
             loadingScreen?.SetStatus(LocalizationManager.Text("Готово!", "Ready!"));
@@ -55,12 +55,12 @@ namespace InitializeScene
             yield return null;
         }
 
-        private IEnumerator PrepairEnemies()
+        private IEnumerator PrepareEnemies()
         {
             yield return null;
         }
 
-        private IEnumerator PrepairUI()
+        private IEnumerator PrepareUI()
         {
             yield return null;
         }

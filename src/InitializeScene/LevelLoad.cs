@@ -15,7 +15,7 @@ namespace InitializeScene
             LoadingScreen.Instance.Begin(steps);
             LoadingScreen.Instance.SetStatus(LocalizationManager.Text("Загружаем игру...", "Loading game..."));
 
-            var operation = SceneManager.LoadSceneAsync(target.Scenename);
+            var operation = SceneManager.LoadSceneAsync(target.SceneName);
             // Holding activation makes progress stop at 0.9, which is why the loop waits for that
             // value instead of 1.
             operation.allowSceneActivation = false;

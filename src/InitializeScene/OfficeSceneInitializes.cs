@@ -58,7 +58,7 @@ namespace InitializeScene
         {
             if (playerPrefab == null || playerSpawn == null)
             {
-                Debug.LogError("Office needs Seal2 and SpwanPlayer references.", this);
+                Debug.LogError("Office needs Seal2 and SpawnPlayer references.", this);
                 return null;
             }
 

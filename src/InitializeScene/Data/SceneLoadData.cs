@@ -12,7 +12,7 @@ namespace InitializeScene.Data
         [SerializeField, TextArea] private string _descriptionRussian;
         [SerializeField, TextArea] private string _descriptionEnglish;
 
-        public string Scenename => _sceneName;
+        public string SceneName => _sceneName;
         public int InitializationSteps => _initializationSteps;
         /// <summary>
         /// An empty title falls back to the scene name so menu buttons always show some text.

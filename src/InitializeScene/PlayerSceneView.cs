@@ -115,12 +115,12 @@ namespace InitializeScene
 
             var fill = new GameObject("Fill", typeof(RectTransform), typeof(Image)).GetComponent<Image>();
             fill.transform.SetParent(frame.transform, false);
-            var rect2 = (RectTransform)fill.transform;
-            rect2.anchorMin = Vector2.zero;
-            rect2.anchorMax = Vector2.one;
+            var fillRect = (RectTransform)fill.transform;
+            fillRect.anchorMin = Vector2.zero;
+            fillRect.anchorMax = Vector2.one;
             // Insets the fill 3 px on every side, so the dark frame shows as a border.
-            rect2.offsetMin = new Vector2(3f, 3f);
-            rect2.offsetMax = new Vector2(-3f, -3f);
+            fillRect.offsetMin = new Vector2(3f, 3f);
+            fillRect.offsetMax = new Vector2(-3f, -3f);
             fill.color = fillColor;
             fill.raycastTarget = false;
             return fill;

@@ -99,10 +99,9 @@ namespace DefaultNamespace.Enemies
 
             Vector3 delta = player.position - transform.position;
             delta.y = 0f;
-            // This holds the squared radius so it can be compared with sqrMagnitude and no square
-            // root is needed. A radius of 35 gives 1225.
-            float detectionRadius = zoneRadius * zoneRadius;
-            if (delta.sqrMagnitude > detectionRadius)
+            // The radius is squared so it can be compared with sqrMagnitude and no square root is
+            // needed. A radius of 35 gives 1225.
+            if (delta.sqrMagnitude > zoneRadius * zoneRadius)
             {
                 return;
             }
@@ -206,14 +205,14 @@ namespace DefaultNamespace.Enemies
             root.anchoredPosition = new Vector2(0f, 34f);
             root.sizeDelta = new Vector2(800f, 88f);
 
-            GameObject name = new GameObject("Boss Name", typeof(RectTransform), typeof(TextMeshProUGUI));
-            name.transform.SetParent(root, false);
-            RectTransform nameRect = (RectTransform)name.transform;
+            GameObject nameObject = new GameObject("Boss Name", typeof(RectTransform), typeof(TextMeshProUGUI));
+            nameObject.transform.SetParent(root, false);
+            RectTransform nameRect = (RectTransform)nameObject.transform;
             nameRect.anchorMin = new Vector2(0f, 0.55f);
             nameRect.anchorMax = Vector2.one;
             nameRect.offsetMin = Vector2.zero;
             nameRect.offsetMax = Vector2.zero;
-            TextMeshProUGUI label = name.GetComponent<TextMeshProUGUI>();
+            TextMeshProUGUI label = nameObject.GetComponent<TextMeshProUGUI>();
             label.text = Localization.LocalizationManager.Text(bossName, "Bear Chieftain");
             label.fontSize = 28f;
             label.fontStyle = FontStyles.Bold;
@@ -340,10 +339,10 @@ namespace DefaultNamespace.Enemies
                 // three minions. The counter advances before the roar, so a wave is never summoned
                 // twice even if the boss dies mid-roar and the wave is skipped.
                 int count = nextWave++;
-                float rootMotionDuration = bear.RoarForSummon();
-                if (rootMotionDuration > 0f)
+                float roarDuration = bear.RoarForSummon();
+                if (roarDuration > 0f)
                 {
-                    yield return new WaitForSeconds(rootMotionDuration);
+                    yield return new WaitForSeconds(roarDuration);
                 }
 
                 // The boss can die while the roar plays, and no minions should appear after death.

@@ -145,7 +145,7 @@ namespace DefaultNamespace.Enemies
             ReleaseSlot();
             state = State.Dead;
             hitPending = false;
-            // ResetPath only works on a bar agent that is on the NavMesh, so it is guarded before
+            // ResetPath only works on an agent that is on the NavMesh, so it is guarded before
             // the agent is disabled.
             if (agent.isOnNavMesh) { agent.isStopped = true; agent.ResetPath(); }
             agent.enabled = false;

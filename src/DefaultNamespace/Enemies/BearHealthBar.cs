@@ -1,4 +1,3 @@
-using DefaultNamespace.Player;
 using UnityEngine;
 using UnityEngine.UI;
 

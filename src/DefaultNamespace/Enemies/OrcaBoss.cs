@@ -142,8 +142,8 @@ namespace DefaultNamespace.Enemies
 
             // Attacks start only when the player is within 3.5 units vertically. HitPlayer then
             // requires less than 3.
-            bool aboveGround = heightDifference < 3.5f;
-            if (distance <= areaRange && aboveGround && Time.time >= nextAttackAt)
+            bool withinAttackHeight = heightDifference < 3.5f;
+            if (distance <= areaRange && withinAttackHeight && Time.time >= nextAttackAt)
             {
                 BeginAttack();
                 return;
@@ -238,8 +238,8 @@ namespace DefaultNamespace.Enemies
             warningCircle.useWorldSpace = true;
             warningCircle.widthMultiplier = 0.18f;
             warningCircle.startColor = warningCircle.endColor = new Color(1f, 0.2f, 0.12f);
-            Shader line = Shader.Find("Sprites/Default");
-            if (line != null) warningCircle.material = new Material(line);
+            Shader shader = Shader.Find("Sprites/Default");
+            if (shader != null) warningCircle.material = new Material(shader);
             warningCircle.enabled = false;
         }
 

@@ -5,7 +5,6 @@ using InitializeScene.Data;
 using Unity.Cinemachine;
 using UnityEngine;
 using System.Collections;
-using UnityEngine.InputSystem;
 using UnityEngine.AI;
 
 namespace InitializeScene

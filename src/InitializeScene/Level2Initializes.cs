@@ -1,12 +1,9 @@
-using DefaultNamespace.Dialogue;
 using DefaultNamespace.Enemies;
 using DefaultNamespace.Player;
 using InitializeScene.Data;
 using UnityEngine;
 using System.Collections;
 using DefaultNamespace.Localization;
-using UnityEngine.InputSystem;
-using Unity.Cinemachine;
 
 namespace InitializeScene
 {

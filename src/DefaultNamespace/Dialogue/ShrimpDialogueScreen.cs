@@ -27,8 +27,8 @@ namespace DefaultNamespace.Dialogue
         static ShrimpDialogueScreen instance;
         /// <summary>
         /// Each entry's Correct indexes its three answers; Render always shows exactly three
-        /// choices and labels the count as six, so entries must keep three answers and the table
-        /// must stay at six.
+        /// choices and the intro promises six questions, so entries must keep three answers and
+        /// the table must stay at six.
         /// </summary>
         static readonly Question[] Questions = new[]
         {
@@ -261,7 +261,7 @@ namespace DefaultNamespace.Dialogue
                 case Page.Question:
                     var q = Questions[questionIndex];
                     // Displayed numbers start at 1, so questionIndex 0 reads as "1 / 6".
-                    title.text = LocalizationManager.Text($"ВОПРОС {questionIndex + 1} / 6", $"QUESTION {questionIndex + 1} / 6");
+                    title.text = LocalizationManager.Text($"ВОПРОС {questionIndex + 1} / {Questions.Length}", $"QUESTION {questionIndex + 1} / {Questions.Length}");
                     body.text = LocalizationManager.Text(q.Russian, q.English);
                     for (int i = 0; i < 3; i++)
                     {
@@ -281,8 +281,8 @@ namespace DefaultNamespace.Dialogue
                     // right after its own question is answered.
                     var story = Questions[questionIndex];
                     title.text = LocalizationManager.Text(
-                        $"ДОСЬЕ {questionIndex + 1} / 6 — {story.ChapterRussian}",
-                        $"DOSSIER {questionIndex + 1} / 6 — {story.ChapterEnglish}");
+                        $"ДОСЬЕ {questionIndex + 1} / {Questions.Length} — {story.ChapterRussian}",
+                        $"DOSSIER {questionIndex + 1} / {Questions.Length} — {story.ChapterEnglish}");
                     body.text = LocalizationManager.Text(story.StoryRussian, story.StoryEnglish);
                     AddButton("Next", 565f, LocalizationManager.Text("Дальше", "Continue"), Next);
                     break;

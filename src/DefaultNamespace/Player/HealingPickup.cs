@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.InputSystem;
 using DefaultNamespace.Localization;
-using DefaultNamespace.Player;
 
 namespace DefaultNamespace.Player
 {
@@ -126,12 +125,12 @@ namespace DefaultNamespace.Player
         {
             // The language is compared every frame, but the labels are rewritten only when it
             // changes.
-            if (lastEnglish != Localization.LocalizationManager.IsEnglish) RefreshLanguage();
+            if (lastEnglish != LocalizationManager.IsEnglish) RefreshLanguage();
         }
 
         private void RefreshLanguage()
         {
-            lastEnglish = Localization.LocalizationManager.IsEnglish;
+            lastEnglish = LocalizationManager.IsEnglish;
             title.text = lastEnglish ? "CONTROLS" : "УПРАВЛЕНИЕ";
             for (int i = 0; i < keyLabels.Length; i++)
             {
@@ -142,9 +141,9 @@ namespace DefaultNamespace.Player
 
         private void BuildUi()
         {
-            canvasObject = new GameObject("Controls Canvas", typeof(RectTransform), typeof(UnityEngine.Canvas), typeof(UnityEngine.UI.CanvasScaler));
+            canvasObject = new GameObject("Controls Canvas", typeof(RectTransform), typeof(Canvas), typeof(UnityEngine.UI.CanvasScaler));
             canvasObject.transform.SetParent(transform, false);
-            UnityEngine.Canvas canvas = canvasObject.GetComponent<UnityEngine.Canvas>();
+            Canvas canvas = canvasObject.GetComponent<Canvas>();
             canvas.renderMode = RenderMode.ScreenSpaceOverlay; canvas.sortingOrder = 15;
             UnityEngine.UI.CanvasScaler scaler = canvasObject.GetComponent<UnityEngine.UI.CanvasScaler>();
             scaler.uiScaleMode = UnityEngine.UI.CanvasScaler.ScaleMode.ScaleWithScreenSize;
@@ -254,35 +253,35 @@ namespace DefaultNamespace.Player
         public static ObjectiveTracker Create()
         {
             // Это информативная маленькая плашка, а не перекрывающий оверлей.
-            UnityEngine.GameObject canvasObject = new UnityEngine.GameObject("Objectives", typeof(RectTransform), typeof(UnityEngine.Canvas), typeof(UnityEngine.UI.CanvasScaler), typeof(ObjectiveTracker));
+            GameObject canvasObject = new GameObject("Objectives", typeof(RectTransform), typeof(Canvas), typeof(UnityEngine.UI.CanvasScaler), typeof(ObjectiveTracker));
             return canvasObject.GetComponent<ObjectiveTracker>();
         }
         private void Awake()
         {
-            UnityEngine.Canvas canvas = GetComponent<UnityEngine.Canvas>();
+            Canvas canvas = GetComponent<Canvas>();
             canvas.renderMode = RenderMode.ScreenSpaceOverlay; canvas.sortingOrder = 12;
             UnityEngine.UI.CanvasScaler scaler = GetComponent<UnityEngine.UI.CanvasScaler>();
             scaler.uiScaleMode = UnityEngine.UI.CanvasScaler.ScaleMode.ScaleWithScreenSize;
-            scaler.referenceResolution = new UnityEngine.Vector2(1920f, 1080f);
-            panel = new UnityEngine.GameObject("Objective Panel", typeof(RectTransform), typeof(UnityEngine.UI.Image)).GetComponent<RectTransform>();
+            scaler.referenceResolution = new Vector2(1920f, 1080f);
+            panel = new GameObject("Objective Panel", typeof(RectTransform), typeof(UnityEngine.UI.Image)).GetComponent<RectTransform>();
             panel.SetParent(transform, false);
             panel.anchorMin = panel.anchorMax = new Vector2(1f, 1f);
-            panel.pivot = new UnityEngine.Vector2(1f, 1f);
-            panel.anchoredPosition = new UnityEngine.Vector2(-36f, -36f);
-            panel.sizeDelta = new UnityEngine.Vector2(530f, 100f);
+            panel.pivot = new Vector2(1f, 1f);
+            panel.anchoredPosition = new Vector2(-36f, -36f);
+            panel.sizeDelta = new Vector2(530f, 100f);
             UnityEngine.UI.Image image = panel.GetComponent<UnityEngine.UI.Image>();
-            image.color = new UnityEngine.Color(.04f, .08f, .12f, .82f);
+            image.color = new Color(.04f, .08f, .12f, .82f);
             image.raycastTarget = false;
 
-            label = new UnityEngine.GameObject("Objective", typeof(RectTransform), typeof(TMPro.TextMeshProUGUI)).GetComponent<TMPro.TextMeshProUGUI>();
+            label = new GameObject("Objective", typeof(RectTransform), typeof(TMPro.TextMeshProUGUI)).GetComponent<TMPro.TextMeshProUGUI>();
             label.transform.SetParent(panel, false);
             RectTransform rect = (RectTransform)label.transform;
-            rect.anchorMin = UnityEngine.Vector2.zero; rect.anchorMax = UnityEngine.Vector2.one;
-            rect.offsetMin = new UnityEngine.Vector2(22f, 8f); rect.offsetMax = new UnityEngine.Vector2(-22f, -8f);
+            rect.anchorMin = Vector2.zero; rect.anchorMax = Vector2.one;
+            rect.offsetMin = new Vector2(22f, 8f); rect.offsetMax = new Vector2(-22f, -8f);
             label.font = TMPro.TMP_Settings.defaultFontAsset;
             label.fontSize = 25f;
             label.alignment = TMPro.TextAlignmentOptions.MidlineLeft;
-            label.color = UnityEngine.Color.white; label.raycastTarget = false;
+            label.color = Color.white; label.raycastTarget = false;
         }
         public void Set(string russianGoal, string englishGoal)
         {
@@ -295,22 +294,22 @@ namespace DefaultNamespace.Player
         {
             // displayedEnglish changes only inside Refresh, so this check repeats every frame
             // until the first goal is set.
-            if (displayedEnglish != Localization.LocalizationManager.IsEnglish) Refresh();
+            if (displayedEnglish != LocalizationManager.IsEnglish) Refresh();
         }
         private void Refresh()
         {
             // While there are no goals, the panel keeps its initial 100 px height and the label
             // stays empty. A Complete call with no goals changes nothing visible.
             if (label == null || goals.Count == 0) return;
-            displayedEnglish = Localization.LocalizationManager.IsEnglish;
+            displayedEnglish = LocalizationManager.IsEnglish;
             // The panel grows by 44 px per goal: 3 goals give 48 + 132 = 180 px.
-            panel.sizeDelta = new UnityEngine.Vector2(530f, 48f + goals.Count * 44f);
-            var builder = new System.Text.StringBuilder(Localization.LocalizationManager.Text("ЦЕЛИ", "OBJECTIVES"));
+            panel.sizeDelta = new Vector2(530f, 48f + goals.Count * 44f);
+            var builder = new System.Text.StringBuilder(LocalizationManager.Text("ЦЕЛИ", "OBJECTIVES"));
             for (int i = 0; i < goals.Count; i++)
             {
                 builder.Append('\n');
                 builder.Append(i < completedCount ? "✓ " : "• ");
-                builder.Append(Localization.LocalizationManager.Text(goals[i].russian, goals[i].english));
+                builder.Append(LocalizationManager.Text(goals[i].russian, goals[i].english));
             }
             label.text = builder.ToString();
         }

@@ -4,7 +4,7 @@ using DefaultNamespace.Player;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Job 13: the bears of Level 1, their arena and their chieftain.</summary>
+/// <summary>The bears of Level 1, their arena and their chieftain.</summary>
 public class BearTests : Play
 {
     [Fact]

@@ -3,7 +3,7 @@ using DefaultNamespace.Player;
 using System.Linq;
 using Xunit;
 
-/// <summary>Job 6: attacking, against the Examiner who stays at his desk 10 m ahead in Scene3.</summary>
+/// <summary>Attacking, against the Examiner who stays at his desk 10 m ahead in Scene3.</summary>
 public class CombatTests : Play
 {
     // Scene3 through the before-Examiner slide, then 1 s of W brings the seal within reach of him.

@@ -4,7 +4,7 @@ using DefaultNamespace.Player;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Job 16: the Examiner in Scene3.</summary>
+/// <summary>The Examiner in Scene3.</summary>
 public class ExaminerTests : Play
 {
     static ExaminerBoss Examiner => Find<ExaminerBoss>();

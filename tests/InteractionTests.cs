@@ -4,7 +4,7 @@ using DefaultNamespace.Player;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Jobs 7 and 8: the healing pickup (4 m to the seal's left on screen in Level1), hazards and sound zones.</summary>
+/// <summary>The healing pickup (4 m to the seal's left on screen in Level1), hazards and sound zones.</summary>
 public class InteractionTests : Play
 {
     [Fact]

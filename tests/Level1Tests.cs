@@ -7,7 +7,7 @@ using InitializeScene;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Job 12: Level 1 from its loading screen to the victory that leads to Level2.</summary>
+/// <summary>Level 1 from its loading screen to the victory that leads to Level2.</summary>
 public class Level1Tests : Play
 {
     [Fact]

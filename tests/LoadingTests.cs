@@ -6,7 +6,7 @@ using InitializeScene.Data;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Job 2: every load goes through the loading screen; job 4: the generic initializer behind it.</summary>
+/// <summary>Every load goes through the loading screen, and the generic initializer behind it.</summary>
 public class LoadingTests : Play
 {
     // Steps until the loading screen is gone (at most 3 s), keeping its status and bar each frame.

@@ -4,7 +4,7 @@ using InitializeScene;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Job 1: the main menu's labels, pages, language and volume settings, Start and Exit.</summary>
+/// <summary>The main menu's labels, pages, language and volume settings, Start and Exit.</summary>
 public class MainMenuTests : Play
 {
     static void Shows(params string[] lines)

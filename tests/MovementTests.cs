@@ -2,7 +2,7 @@ using DefaultNamespace.Player;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Job 5: moving the seal (ahead is -z in Level1 and Level2).</summary>
+/// <summary>Moving the seal (ahead is -z in Level1 and Level2).</summary>
 public class MovementTests : Play
 {
     [Fact]

@@ -5,7 +5,7 @@ using DefaultNamespace.Player;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Job 14: the orca in Level2.</summary>
+/// <summary>The orca in Level2.</summary>
 public class OrcaTests : Play
 {
     static OrcaBoss Orca => Find<OrcaBoss>();

@@ -3,7 +3,7 @@ using DefaultNamespace.Player;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Jobs 9 and 10: the defeat screen and the pause menu, in Level1.</summary>
+/// <summary>The defeat screen and the pause menu, in Level1.</summary>
 public class PauseAndDeathTests : Play
 {
     int Swings => Log.Count(line => line == "[log] sound: PlayerSwing");

@@ -4,7 +4,7 @@ using DefaultNamespace.Player;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Job 11: the result screen.</summary>
+/// <summary>The result screen.</summary>
 public class ResultScreenTests : Play
 {
     [Fact]

@@ -2,7 +2,7 @@ using Unity.Cinemachine;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Job 15: the shrimp's dossier in the office.</summary>
+/// <summary>The shrimp's dossier in the office.</summary>
 public class ShrimpTests : Play
 {
     const string Office = "LowPolyOfficeProps_LiteScene";

@@ -4,7 +4,7 @@ using InitializeScene;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>Job 3: the slideshows of the Game scene.</summary>
+/// <summary>The slideshows of the Game scene.</summary>
 public class SlideshowTests : Play
 {
     static string Slide => Array.Find(FindAll<RawImage>(), image => image.name == "Current Slide").texture.name;

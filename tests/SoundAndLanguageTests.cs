@@ -4,7 +4,7 @@ using DefaultNamespace.Player;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Job 17: sound; job 18: language (the saved choice is covered in MainMenuTests).</summary>
+/// <summary>Sound, and language (the saved choice is covered in MainMenuTests).</summary>
 public class SoundAndLanguageTests : Play
 {
     const string Forest = "playing: ForestAmbience";
@@ -52,7 +52,7 @@ public class SoundAndLanguageTests : Play
         Assert.Contains("[log] sound: Dialogue Signal", Log);
     }
 
-    /// <summary>Job 18: the language with no saved choice, and a choice over the system's.</summary>
+    /// <summary>The language with no saved choice, and a choice over the system's.</summary>
     public class NoSavedLanguage : Play
     {
         public NoSavedLanguage() : base(language: null) { }

@@ -25,8 +25,8 @@ public static class Host
     public static bool Run(string commandLine)
     {
         if (_quit) return false;
-        int hash = commandLine.IndexOf('#');
-        string line = (hash >= 0 ? commandLine.Substring(0, hash) : commandLine).Trim();
+        int commentStart = commandLine.IndexOf('#');
+        string line = (commentStart >= 0 ? commandLine.Substring(0, commentStart) : commandLine).Trim();
         if (line.Length == 0) return true;
         Console.WriteLine("> " + line);
         string[] parts = line.Split((char[])null, StringSplitOptions.RemoveEmptyEntries);

@@ -52,7 +52,7 @@ namespace UnityEngine.Playables
             if (playable.data != null) playable.data.destroyed = true;
         }
 
-        // Engine frame step 7: a playing graph's clip time moves by scaled frame time at its speed;
+        // Each frame, after LateUpdate: a playing graph's clip time moves by scaled frame time at its speed;
         // the output's Animator shows the clip's name.
         internal static void FrameUpdate()
         {

@@ -48,10 +48,10 @@ namespace Unity.Cinemachine
                 position += orbital.TargetOffset + Quaternion.Euler(orbital.VerticalAxis.Value, orbital.HorizontalAxis.Value, 0f) * new Vector3(0f, 0f, -orbital.Radius);
             transform.position = position;
 
-            var lookAt = live.GetComponent<CinemachineHardLookAt>();
-            if (lookAt != null && live.LookAt != null)
+            var hardLookAt = live.GetComponent<CinemachineHardLookAt>();
+            if (hardLookAt != null && live.LookAt != null)
             {
-                var direction = live.LookAt.position + lookAt.LookAtOffset - position;
+                var direction = live.LookAt.position + hardLookAt.LookAtOffset - position;
                 if (direction.sqrMagnitude > 0f) transform.rotation = Quaternion.LookRotation(direction);
             }
             live.PreviousStateIsValid = true;

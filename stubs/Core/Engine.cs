@@ -54,8 +54,8 @@ namespace UnityEngine
                 .Select(m => (method: m, attribute: m.GetCustomAttribute<RuntimeInitializeOnLoadMethodAttribute>()))
                 .Where(x => x.attribute != null).ToList();
             foreach (var loadType in new[] { RuntimeInitializeLoadType.SubsystemRegistration, RuntimeInitializeLoadType.BeforeSceneLoad })
-                foreach (var x in initializers.Where(x => x.attribute.LoadType == loadType))
-                    Guard(() => x.method.Invoke(null, null));
+                foreach (var initializer in initializers.Where(x => x.attribute.loadType == loadType))
+                    Guard(() => initializer.method.Invoke(null, null));
         }
 
         public static void RegisterScene(string name, Action build) => sceneBuilders[name] = build;

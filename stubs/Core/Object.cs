@@ -14,15 +14,14 @@ namespace UnityEngine
         string _name = "";
         internal bool destroyed;
 
-        public string name { get => NameOf(); set => SetName(value); }
-        internal virtual string NameOf() => _name;
+        public string name { get => GetName(); set => SetName(value); }
+        internal virtual string GetName() => _name;
         internal virtual void SetName(string value) => _name = value;
         public override string ToString() => name;
 
         internal static bool Alive(Object o) => (object)o != null && !o.destroyed;
         public static bool operator ==(Object a, Object b) => Alive(a) ? Alive(b) && ReferenceEquals(a, b) : !Alive(b);
         public static bool operator !=(Object a, Object b) => !(a == b);
-        public static implicit operator bool(Object o) => Alive(o);
         public override bool Equals(object other) => ReferenceEquals(this, other);
         public override int GetHashCode() => base.GetHashCode();
 
@@ -113,7 +112,7 @@ namespace UnityEngine
         public GameObject gameObject => go;
         public Transform transform => go.transform;
         public string tag { get => go.tag; set => go.tag = value; }
-        internal override string NameOf() => go != null ? go.name : base.NameOf();
+        internal override string GetName() => go != null ? go.name : base.GetName();
         internal override void SetName(string value) { if (go != null) go.name = value; else base.SetName(value); }
 
         public T GetComponent<T>() => go.GetComponent<T>();

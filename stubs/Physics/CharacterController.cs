@@ -12,7 +12,7 @@ namespace UnityEngine
         // Whether the last Move ended standing on something solid.
         [field: System.NonSerialized] public bool isGrounded { get; private set; }
 
-        internal override Vector3 Center => Segment(transform.position, out _, out _);
+        internal override Vector3 WorldCenter => Segment(transform.position, out _, out _);
         internal override float Reach => Mathf.Max(height * Mathf.Abs(transform.lossyScale.y) * 0.5f, WorldRadius);
 
         internal override float Distance(Vector3 point)

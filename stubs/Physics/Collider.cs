@@ -10,7 +10,7 @@ namespace UnityEngine
         internal abstract float Distance(Vector3 point);
 
         // A world point inside the shape, and how far the shape reaches from it.
-        internal abstract Vector3 Center { get; }
+        internal abstract Vector3 WorldCenter { get; }
         internal abstract float Reach { get; }
 
         // Outward direction of the surface nearest to a world point.

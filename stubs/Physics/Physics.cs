@@ -39,8 +39,8 @@ namespace UnityEngine
             if (direction.sqrMagnitude == 0f) return hits;
             foreach (var collider in Colliders(layerMask, queryTriggerInteraction))
             {
-                float start = collider.Distance(origin);
-                if (start <= 0f || start > maxDistance) continue;
+                float startDistance = collider.Distance(origin);
+                if (startDistance <= 0f || startDistance > maxDistance) continue;
                 // Sphere tracing: the signed distance is always a safe step.
                 float t = 0f;
                 for (int i = 0; i < 256 && t <= maxDistance; i++)
@@ -82,7 +82,7 @@ namespace UnityEngine
         // Two convex shapes overlap when alternating closest points meet inside both.
         static bool Overlaps(Collider a, Collider b)
         {
-            var p = a.Center;
+            var p = a.WorldCenter;
             if (b.Distance(p) > a.Reach) return false;
             for (int i = 0; i < 32; i++)
             {

@@ -6,7 +6,7 @@ namespace UnityEngine
         public Vector3 center { get; set; }
         public float radius { get; set; } = 0.5f;
 
-        internal override Vector3 Center => transform.TransformPoint(center);
+        internal override Vector3 WorldCenter => transform.TransformPoint(center);
 
         internal override float Reach
         {
@@ -17,6 +17,6 @@ namespace UnityEngine
             }
         }
 
-        internal override float Distance(Vector3 point) => (point - Center).magnitude - Reach;
+        internal override float Distance(Vector3 point) => (point - WorldCenter).magnitude - Reach;
     }
 }

@@ -268,10 +268,10 @@ namespace InitializeScene
 
             // A MiniSealPlayer sets up its own camera. The manual setup below is only the
             // fallback.
-            var initializer = player.GetComponent<MiniSealPlayer>();
-            if (initializer != null)
+            var miniSeal = player.GetComponent<MiniSealPlayer>();
+            if (miniSeal != null)
             {
-                initializer.ConfigureCamera(playerCamera);
+                miniSeal.ConfigureCamera(playerCamera);
                 return;
             }
 
